@@ -1,0 +1,9 @@
+namespace @global
+{
+	class Test
+	{
+		public Test ()
+		{
+		}
+	}
+}
