@@ -58,6 +58,7 @@ namespace CSharpMetrics.Visitors
 		public override void VisitIfElseStatement (IfElseStatement ifElseStatement)
 		{
 			IncreaseComplexity();
+			ifElseStatement.Condition.AcceptVisitor(this);
 			CaptureDepth(() => ifElseStatement.TrueStatement.AcceptVisitor(this));
 
 			// An else-if is visited at the current depth, so a long chain does not count as deep
