@@ -99,5 +99,42 @@ namespace Tests
             Assert.Equal(new[] { "P", "Q" }, ns.Classes.Keys.OrderBy(k => k));
             Assert.Equal(new[] { "A", "B" }, ns.Classes["P"].Methods.Select(m => m.Name));
         }
+
+        [Fact]
+        public void AnalyzesASolutionWithCalleesResolvedAcrossProjects()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            void Write(string path, string text)
+            {
+                path = Path.Combine(dir, path.Replace('\\', Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                System.IO.File.WriteAllText(path, text);
+            }
+            string Project(params string[] files) =>
+                "<Project ToolsVersion=\"4.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>"
+                + string.Concat(files.Select(f => $"<Compile Include=\"{f}\" />")) + "</ItemGroup></Project>";
+
+            Write("App.sln", "Project(\"{FAE04EC0}\") = \"Core\", \"Core\\Core.csproj\", \"{1}\"\nEndProject\n"
+                + "Project(\"{FAE04EC0}\") = \"App\", \"App\\App.csproj\", \"{2}\"\nEndProject\n"
+                + "Project(\"{FAE04EC0}\") = \"Gone\", \"Gone\\Gone.csproj\", \"{3}\"\nEndProject\n");
+            Write("Core\\Core.csproj", Project("Lib\\Calc.cs"));
+            Write("Core\\Lib\\Calc.cs", "namespace Core { public class Calc { public static int Add(int a, int b) { return a + b; } } public class Box {} }");
+            Write("App\\App.csproj", Project("Program.cs", "Missing.cs"));
+            Write("App\\Program.cs", "namespace App { class Runner { void Run() { Core.Calc.Add(1, 2); Core.Calc.Add(3, 4); new Core.Box(); System.Console.WriteLine(); } } }");
+
+            var solution = new Analyzer().AnalyzeSolution(dir + "\\App.sln");
+
+            Assert.Equal(new[] { "Core.csproj", "App.csproj" }, solution.Projects.Select(p => Path.GetFileName(p.Path)));
+            var file = Assert.Single(solution.Projects[1].Files);
+            Assert.Equal(Path.Combine(dir, "App", "Program.cs"), file.Name);
+            var run = file.Namespaces["App"].Classes["Runner"].Methods.Single();
+            Assert.Equal("App.Runner.Run", run.FullName);
+            Assert.Equal(4, run.Invocations);
+            Assert.Equal(new[] { "Core.Box..ctor", "Core.Calc.Add" }, run.Callees.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            var add = run.Callees["Core.Calc.Add"];
+            Assert.Equal(("Core", "Calc"), (add.Namespace, add.Class));
+
+            Assert.Null(new Analyzer().AnalyzeSolution(Path.Combine(dir, "Nothere.sln")));
+        }
     }
 }

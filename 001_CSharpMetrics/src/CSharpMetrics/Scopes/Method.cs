@@ -99,6 +99,27 @@ namespace CSharpMetrics.Scopes
             set => cloc = value;
         }
 
+        public string FullName
+        {
+            get
+            {
+                return $"{this.Class.FullName}.{this.Name}";
+            }
+        }
+
+        /// <summary>
+        /// Resolved callees keyed by FullName, so a member called twice is one entry.
+        /// </summary>
+        protected Dictionary<string, Callee> callees = new Dictionary<string, Callee>();
+
+        public Dictionary<string, Callee> Callees
+        {
+            get
+            {
+                return this.callees;
+            }
+        }
+
         /// <summary>
         /// Example: Name "Run" with Params "int a" and "string b" gives "Run(int a, string b)"; no
         /// params gives "Run()".

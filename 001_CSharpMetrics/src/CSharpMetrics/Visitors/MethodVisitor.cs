@@ -4,6 +4,7 @@ using Type = System.Type;
 
 using System;
 using ICSharpCode.NRefactory.CSharp;
+using ICSharpCode.NRefactory.Semantics;
 
 namespace CSharpMetrics.Visitors
 {
@@ -43,6 +44,7 @@ namespace CSharpMetrics.Visitors
 		public override void VisitInvocationExpression (InvocationExpression invocationExpression)
 		{
 			Method.Invocations += 1;
+			AddCallee(invocationExpression);
 			base.VisitInvocationExpression (invocationExpression);
 		}
 
@@ -52,6 +54,7 @@ namespace CSharpMetrics.Visitors
 		public override void VisitObjectCreateExpression (ObjectCreateExpression objectCreateExpression)
 		{
 			Method.Invocations += 1;
+			AddCallee(objectCreateExpression);
 			base.VisitObjectCreateExpression (objectCreateExpression);
 		}
 
@@ -176,6 +179,20 @@ namespace CSharpMetrics.Visitors
 			CaptureDepth(()  => base.VisitCatchClause (catchClause));
 		}
 	
+		/// <summary>
+		/// Records the called member's class when the resolver finds it in the solution.
+		/// </summary>
+		protected void AddCallee(AstNode node)
+		{
+			var member = (Resolver?.Resolve(node) as MemberResolveResult)?.Member;
+			var type = member?.DeclaringTypeDefinition;
+			if (type != null)
+			{
+				string fullName = $"{type.Namespace}.{type.Name}.{member.Name}";
+				Method.Callees[fullName] = new Callee(type.Namespace, type.Name, fullName);
+			}
+		}
+
 		protected void IncreaseComplexity()
 		{
 			Method.Complexity += 1;

@@ -1,4 +1,5 @@
 using ICSharpCode.NRefactory.CSharp;
+using ICSharpCode.NRefactory.CSharp.Resolver;
 
 namespace CSharpMetrics.Visitors
 {
@@ -6,6 +7,11 @@ namespace CSharpMetrics.Visitors
 	{
 		protected int LOC { get; set; }
 		protected int CLOC { get; set; }
+
+		/// <summary>
+		/// Resolves calls to their members; null when the file is analyzed on its own.
+		/// </summary>
+		public CSharpAstResolver Resolver { get; set; }
 		
 		/// <summary>
 		/// Runs a second visitor over the children, then fires that visitor's hook so it can

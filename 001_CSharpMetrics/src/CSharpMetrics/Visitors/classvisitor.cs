@@ -39,7 +39,7 @@ namespace CSharpMetrics.Visitors
                         Scopes.Class klass = new Scopes.Class(Class.Namespace, this.Class, typeDeclaration.Name);
                         // The nested class is counted by a fresh visitor, so its members do not
                         // add to this class's field or method totals.
-                        VisitChildren(typeDeclaration, new ClassVisitor(klass));
+                        VisitChildren(typeDeclaration, new ClassVisitor(klass) { Resolver = Resolver });
                         Class.AddChild(klass);
                     } break;
                 case ClassType.Struct:
@@ -54,7 +54,7 @@ namespace CSharpMetrics.Visitors
         {
             Scopes.Method m = new Scopes.Method(Class, methodDeclaration.Name);
             // Methods are measured by their own visitor before being attached to the class.
-            methodDeclaration.AcceptVisitor(new MethodVisitor(m));
+            methodDeclaration.AcceptVisitor(new MethodVisitor(m) { Resolver = Resolver });
             Class.AddMethod(m);
 
             base.VisitMethodDeclaration(methodDeclaration);

@@ -20,7 +20,7 @@ namespace CSharpMetrics.Visitors
         public override void VisitSyntaxTree(SyntaxTree syntaxTree)
         {
             Scopes.GlobalNamespace ns = new Scopes.GlobalNamespace();
-            syntaxTree.AcceptVisitor(new NamespaceVisitor(File, ns));
+            syntaxTree.AcceptVisitor(new NamespaceVisitor(File, ns) { Resolver = Resolver });
             
             base.VisitSyntaxTree(syntaxTree);
             File.LOC = LOC; 

@@ -25,7 +25,7 @@ namespace CSharpMetrics.Visitors
         public override void VisitNamespaceDeclaration(NamespaceDeclaration namespaceDeclaration)
         {
             Scopes.Namespace ns = new Scopes.Namespace(namespaceDeclaration.FullName);
-            VisitChildren(namespaceDeclaration, new NamespaceVisitor(File, ns));
+            VisitChildren(namespaceDeclaration, new NamespaceVisitor(File, ns) { Resolver = Resolver });
             File.AddNamespace(ns);
         }
 
@@ -41,7 +41,7 @@ namespace CSharpMetrics.Visitors
                         Scopes.Class klass = new Scopes.Class(Namespace, null, typeDeclaration.Name);
                         // The class is filled in by its own visitor before being added to the
                         // namespace.
-                        VisitChildren(typeDeclaration, new ClassVisitor(klass));
+                        VisitChildren(typeDeclaration, new ClassVisitor(klass) { Resolver = Resolver });
                         Namespace.AddClass(klass);
                     } break;
                 case ClassType.Struct:
