@@ -4,7 +4,7 @@ using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.TeamFoundation.VersionControl.Client;
-using CSharpDeps;
+using CSharpMetrics;
 using PrineNix.TFSImporter.Exceptions;
 using PrineNix.TFSImporter.Models.Deps;
 using Delimon.Win32.IO;
@@ -14,7 +14,7 @@ namespace PrineNix.TFSImporter.Commands
     class ExtractDependencies: TfsCommand
     {
         protected Analyzer Analyzer = new Analyzer();
-        protected Commands.Deps.SolutionsProcessor solutionsProcessor = new Commands.Deps.SolutionsProcessor();
+        protected Commands.Deps.SolutionProcessor solutionsProcessor = new Commands.Deps.SolutionProcessor();
         protected int? StartVersion = null;
         protected int AnalyzeEveryNthVersion = 1;
 
@@ -71,7 +71,7 @@ namespace PrineNix.TFSImporter.Commands
 
                 // The baseline counts as analysis number 0. With every=3 the history changesets at
                 // i=3, 6, ... are analyzed.
-                latestAnalyzed = StartVersion.Value + 1;
+                latestAnalyzed = changeset.ChangesetId + 1;
                 i = 1;
             }
 
@@ -228,8 +228,8 @@ namespace PrineNix.TFSImporter.Commands
         protected string LocalPathFromRepositoryPath(string path)
         {
             // For example, "$/Proj/src/A.cs" becomes "<cwd>\extra\TFS\Proj\src\A.cs". This root
-            // must match the boundary used in FindSolutionFile.
-            return (Environment.CurrentDirectory + "\\extra\\TFS\\" + Regex.Replace(path, @"^\$/", "")).Replace('/', '\\');
+            // must match the boundary used in FindSolutionFile, so the current folder is kept as is.
+            return Environment.CurrentDirectory + ("\\extra\\TFS\\" + Regex.Replace(path, @"^\$/", "")).Replace('/', '\\');
         }
 
         protected string RepositoryPathFromLocalPath(string path)
@@ -321,7 +321,7 @@ namespace PrineNix.TFSImporter.Commands
             foreach (var solution in solutions)
             {
                 Console.Out.WriteLine("Analyzing solution {0}:{1}", changeset.ChangesetId, solution);
-                var result = Analyzer.Analyze(solution);
+                var result = Analyzer.AnalyzeSolution(solution);
 
                 // A null result marks a solution that could not be analyzed. It is logged and
                 // skipped, and progress still advances.
@@ -340,7 +340,7 @@ namespace PrineNix.TFSImporter.Commands
             solutionsProcessor.PostProcess();
         }
 
-        protected void ProcessAnalyzationResults(Changeset changeset, CSharpDeps.Scopes.Solution solution)
+        protected void ProcessAnalyzationResults(Changeset changeset, CSharpMetrics.Scopes.Solution solution)
         {
             InitProcessor(solutionsProcessor, changeset).Process(solution);
         }
@@ -448,6 +448,7 @@ namespace PrineNix.TFSImporter.Commands
             Database.CreateTable<Models.Deps.Solution>();
             Database.CreateTable<Models.Deps.Project>();
             Database.CreateTable<Models.Deps.File>();
+            Database.CreateTable<Models.Deps.VersionedFile>();
             Database.CreateTable<Models.Deps.Member>();
             Database.CreateTable<Models.Deps.Relation>();
             Database.CreateTable<Models.Deps.VersionedClass>();

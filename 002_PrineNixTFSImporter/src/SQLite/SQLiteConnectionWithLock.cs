@@ -14,8 +14,26 @@ namespace SQLite
         private readonly object _lockPoint = new object();
 
         public SQLiteConnectionWithLock(SQLiteConnectionString connectionString)
-            : base(connectionString.DatabasePath, connectionString.DateTimeStorage)
+            : base(connectionString.DatabasePath, connectionString.StoreDateTimeAsTicks)
         { }
+
+        public void DisableForeignKeys()
+        {
+            Execute("PRAGMA foreign_keys = OFF");
+        }
+
+        public int InsertOrUpdate(object obj)
+        {
+            return InsertOrReplace(obj);
+        }
+
+        /// <summary>
+        /// Returns true when the table was created, false when it existed already.
+        /// </summary>
+        public bool CreateTable<T>()
+        {
+            return base.CreateTable<T>() == CreateTableResult.Created;
+        }
 
         /// <summary>
         /// The monitor stays held until the returned object is disposed; disposal must happen on

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using CSharpDeps.Scopes;
+using CSharpMetrics.Scopes;
 
 using PrineNix.TFSImporter.Models;
 using PrineNix.TFSImporter.Models.Deps;
@@ -29,7 +29,7 @@ namespace PrineNix.TFSImporter.Commands.Deps
     /// Resets fan-out per file; if no class handler set it, the total external counts are used
     /// instead.
     /// </summary>
-    public override void Process(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project, CSharpDeps.Scopes.File file)
+    public override void Process(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project, CSharpMetrics.Scopes.File file)
     {
       File.FO = 0;
 
@@ -41,7 +41,7 @@ namespace PrineNix.TFSImporter.Commands.Deps
       }
     }
 
-    public override void Process(CSharpDeps.Scopes.File file, CSharpDeps.Scopes.Namespace ns, CSharpDeps.Scopes.Class klass)
+    public override void Process(CSharpMetrics.Scopes.File file, CSharpMetrics.Scopes.Namespace ns, CSharpMetrics.Scopes.Class klass)
     {
       base.Process(file, ns, klass);
 
@@ -70,9 +70,9 @@ namespace PrineNix.TFSImporter.Commands.Deps
       }
     }
 
-    public override void Process(CSharpDeps.Scopes.File file, CSharpDeps.Scopes.Namespace ns, CSharpDeps.Scopes.Class klass, CSharpDeps.Scopes.Method method)
+    public override void Process(CSharpMetrics.Scopes.File file, CSharpMetrics.Scopes.Namespace ns, CSharpMetrics.Scopes.Class klass, CSharpMetrics.Scopes.Method method)
     {
-      foreach(Callee callee in method.Invocations.Values)
+      foreach(Callee callee in method.Callees.Values)
       {
         // Collects into a set, so repeated calls to one class count once.
         External.Add(string.Format("{0}.{1}", callee.Namespace, callee.Class));

@@ -20,7 +20,7 @@ namespace PrineNix.TFSImporter.Commands.Deps
     /// Gets or creates the solution row by repository path; later project and file rows take its
     /// ID, so this must run before them.
     /// </summary>
-    public override void Process(CSharpDeps.Scopes.Solution solution)
+    public override void Process(CSharpMetrics.Scopes.Solution solution)
     {
       string repoPath = RepositoryPathFromLocalPath(solution.Path);
       
@@ -40,7 +40,7 @@ namespace PrineNix.TFSImporter.Commands.Deps
     /// Reuses a project row by path alone, so the same project path seen under another solution
     /// keeps its first solution ID.
     /// </summary>
-    public override void Process(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project)
+    public override void Process(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project)
     {
       string repoPath = RepositoryPathFromLocalPath(project.Path);
 
@@ -63,10 +63,10 @@ namespace PrineNix.TFSImporter.Commands.Deps
       VersionMetricProcessor.Process(solution, project);
     }
 
-    public override void Process(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project, CSharpDeps.Scopes.File file)
+    public override void Process(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project, CSharpMetrics.Scopes.File file)
     {
       // Expands the path first so a long path still maps to its repository path.
-      string path = ZetaLongPaths.ZlpPathHelper.GetFullPath(file.Path);
+      string path = ZetaLongPaths.ZlpPathHelper.GetFullPath(file.Name);
       string repoPath = RepositoryPathFromLocalPath(path);
 
       Models.Deps.File dbFile = Database.Table<Models.Deps.File>().Where(f => f.Path == repoPath).FirstOrDefault();
@@ -118,9 +118,10 @@ namespace PrineNix.TFSImporter.Commands.Deps
       ProcessDependencies(solution, project, file, dbFile);
     }
 
-    protected void ProcessDependencies(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project, CSharpDeps.Scopes.File file, Models.Deps.File dbFile)
+    protected void ProcessDependencies(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project, CSharpMetrics.Scopes.File file, Models.Deps.File dbFile)
     {
-      Init(new InvocationsProcessor(Solution, dbFile)).Process(solution, project, file);
+      Init(new CouplingProcessor(Solution, dbFile)).Process(solution, project, file);
+      Database.Update(dbFile);
 
       // Must be set before processing, because the metrics processor looks up this file's version
       // by its TFS file ID.

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using CSharpDeps.Scopes;
+using CSharpMetrics.Scopes;
 
 using PrineNix.TFSImporter.Commands.Deps.State;
 using PrineNix.TFSImporter.Models.Deps;
@@ -19,18 +19,28 @@ namespace PrineNix.TFSImporter.Commands.Deps
     protected Dictionary<string, Class> Classes = new Dictionary<string, Class>();
     protected Dictionary<string, Method> Methods = new Dictionary<string, Method>();
     protected Dictionary<int, Version> Versions = new Dictionary<int, Version>();
+    protected HashSet<Version> Seen = new HashSet<Version>();
 
-    public override void Process(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project)
-	{
+    public override Processor Init(SQLite.SQLiteConnectionWithLock database, Microsoft.TeamFoundation.VersionControl.Client.VersionControlServer versionControlServer, Microsoft.TeamFoundation.VersionControl.Client.Changeset changeset)
+    {
+      base.Init(database, versionControlServer, changeset);
+
       // Loads only the versions named by the current changeset, keyed by TFS file ID; a later
       // version for the same file replaces an earlier one.
-      foreach (Models.Version version in Database.Table<Models.Version>().Where(v => v.Name == Changeset.ChangesetId.ToString()))
+      string name = Changeset.ChangesetId.ToString();
+      foreach (Models.Version version in Database.Table<Models.Version>().Where(v => v.Name == name))
       {
         Versions[version.File] = new Version() { ID = version.ID };
       }
 
-      base.Process(solution, project);
+      return this;
+    }
 
+    /// <summary>
+    /// Runs after every file of the project was processed.
+    /// </summary>
+    public override void Process(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project)
+	{
       // Self-references are dropped only after every file is processed, because calls within a
       // class are collected before the class is known to be the caller.
       foreach (Class klass in Classes.Values)
@@ -47,33 +57,36 @@ namespace PrineNix.TFSImporter.Commands.Deps
         method.Out.Remove(method.ClassName);
       }
 
-      // Inserts one row per version, so running this again for the same changeset hits the primary
-      // key again.
-      foreach (Version v in Versions.Values)
+      // Inserts one row per version of the files processed here, so running this again for the same
+      // changeset hits the primary key again.
+      foreach (Version v in Seen)
       {
         Database.Insert(new VersionedFile() { ID = v.ID, FI = v.FanIn, FO = v.FanOut, Cohesion = v.Cohesion });
       }
 	}
 
-    public override void Process(CSharpDeps.Scopes.Solution solution, CSharpDeps.Scopes.Project project, CSharpDeps.Scopes.File file)
+    public override void Process(CSharpMetrics.Scopes.Solution solution, CSharpMetrics.Scopes.Project project, CSharpMetrics.Scopes.File file)
 	{
-      // Throws when the current changeset holds no version for this file.
-      Version = Versions[File.TFSFile];
+      // A file that the changeset did not touch has no version, but its calls still count.
+      if (Versions.TryGetValue(File.TFSFile, out Version))
+      {
+        Seen.Add(Version);
+      }
 
 	  base.Process(solution, project, file);
 	}
 
-    public override void Process(CSharpDeps.Scopes.File file, CSharpDeps.Scopes.Namespace ns, CSharpDeps.Scopes.Class klass, CSharpDeps.Scopes.Method method)
+    public override void Process(CSharpMetrics.Scopes.File file, CSharpMetrics.Scopes.Namespace ns, CSharpMetrics.Scopes.Class klass, CSharpMetrics.Scopes.Method method)
     {
       Class c = GetClass(klass.FullName);
       Method m = GetMethod(klass.FullName, method.FullName);
 
-      Version.Classes.Add(c);
-      Version.Methods.Add(m);
+      Version?.Classes.Add(c);
+      Version?.Methods.Add(m);
 
       // Callee class names are built from namespace and class, so they must match the caller's
       // full class name for self-removal to work.
-      foreach(Callee callee in method.Invocations.Values)
+      foreach(Callee callee in method.Callees.Values)
       {
         string full = string.Format("{0}.{1}", callee.Namespace, callee.Class);
 

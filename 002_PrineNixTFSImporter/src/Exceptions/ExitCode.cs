@@ -1,0 +1,10 @@
+namespace PrineNix.TFSImporter.Exceptions
+{
+    /// <summary>
+    /// The program's exit codes.
+    /// </summary>
+    enum ExitCode
+    {
+        Success = 0
+    }
+}
