@@ -10,7 +10,7 @@ namespace Tests
     public class ImporterTests
     {
         const string Project = "<Project ToolsVersion=\"4.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup>{0}</ItemGroup></Project>";
-        const string Page = "namespace Web {{ public class Page {{ public int Render() {{ return Core.Calc.Add(1, 2){0}; }} }} }}";
+        const string Page = "namespace Web {{ public class Page {{ public int Render() {{ return Core.Calc.Add(1, 2){0}; }} }} class Empty {{ }} }}";
 
         static void Write(string dir, string path, string text)
         {

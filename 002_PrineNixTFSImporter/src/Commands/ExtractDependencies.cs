@@ -30,9 +30,9 @@ namespace PrineNix.TFSImporter.Commands
             // A non-numeric value leaves StartVersion null, and the run resumes from the stored
             // state.
             HasOption("v|version=", "Version to start analyzing from.", v => StartVersion = ParseOptionalInt(v));
-            // A non-numeric value falls back to 1. The value is the divisor in the modulo test in
-            // Execute, so it must not be zero.
-            HasOption("e|every=", "Only analyze every N-th version", v => AnalyzeEveryNthVersion = ParseInt(v, 1));
+            // A non-numeric value or zero falls back to 1, because the value is the divisor in the
+            // modulo test in Execute.
+            HasOption("e|every=", "Only analyze every N-th version", v => AnalyzeEveryNthVersion = ParseInt(v, 0) != 0 ? ParseInt(v, 0) : 1);
         }
 
         protected int? ParseOptionalInt(string v)

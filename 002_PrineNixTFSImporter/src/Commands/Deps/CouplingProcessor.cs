@@ -43,6 +43,11 @@ namespace PrineNix.TFSImporter.Commands.Deps
 
     public override void Process(CSharpMetrics.Scopes.File file, CSharpMetrics.Scopes.Namespace ns, CSharpMetrics.Scopes.Class klass)
     {
+      // Each class collects into its own set, so neither an earlier nor a nested class's
+      // dependencies count for it.
+      HashSet<string> outer = External;
+      External = new HashSet<string>();
+
       base.Process(file, ns, klass);
 
       // A class's own name is removed so calls within the class are not counted as external.
@@ -68,6 +73,8 @@ namespace PrineNix.TFSImporter.Commands.Deps
       {
         File.FO = External.Count();
       }
+
+      External = outer;
     }
 
     public override void Process(CSharpMetrics.Scopes.File file, CSharpMetrics.Scopes.Namespace ns, CSharpMetrics.Scopes.Class klass, CSharpMetrics.Scopes.Method method)
