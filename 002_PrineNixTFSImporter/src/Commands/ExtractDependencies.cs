@@ -32,7 +32,7 @@ namespace PrineNix.TFSImporter.Commands
             HasOption("v|version=", "Version to start analyzing from.", v => StartVersion = ParseOptionalInt(v));
             // A non-numeric value or zero falls back to 1, because the value is the divisor in the
             // modulo test in Execute.
-            HasOption("e|every=", "Only analyze every N-th version", v => AnalyzeEveryNthVersion = ParseInt(v, 0) != 0 ? ParseInt(v, 0) : 1);
+            HasOption("e|every=", "Only analyze every N-th version", v => AnalyzeEveryNthVersion = ParseInt(v) != 0 ? ParseInt(v) : 1);
         }
 
         protected int? ParseOptionalInt(string v)
