@@ -38,7 +38,7 @@ namespace Tests
         [Fact]
         public void ReportsEachFileAndGoesOnAfterAMissingOne()
         {
-            string src = Path.Combine(RepoRoot(), "001_CSharpMetrics", "src");
+            string src = Path.Combine(RepoRoot(), "src");
             string output = RunMain(typeof(Analyzer), Path.Combine(src, "CSharpMetrics", "Test.cs"), "nothere.cs", Path.Combine(src, "Global.cs"));
 
             Assert.Contains("Method: Logic(int, int, int) => McCabe: 9, Invocations: 6, MaxDepth: 4", output);
