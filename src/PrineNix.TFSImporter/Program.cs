@@ -22,7 +22,7 @@ namespace PrineNix.TFSImporter
                 return 1;
             }catch (AbortException e) {
                 Console.WriteLine(e.Message);
-                return ((int)(e.ExitCode));
+                return (int)e.ExitCode;
             }
         }
         

@@ -58,14 +58,12 @@ namespace PrineNix.TFSImporter.Commands
             int mostRecentChangeset = MostRecentChangeset();
             int i = 0;
 
-            Changeset changeset;
-
             // An explicit start version has been given.
             if (StartVersion != null && StartVersion > latestAnalyzed)
             {
                 // A baseline is built from the whole tree at the first changeset at or after
                 // StartVersion, not just its changes, before history continues.
-                changeset = GetFirstAvailableChangeset(StartVersion.Value);
+                Changeset changeset = GetFirstAvailableChangeset(StartVersion.Value);
                 TrackChangesInVersion(changeset.ChangesetId);
                 AnalyzeChangeset(changeset);
 
@@ -83,9 +81,8 @@ namespace PrineNix.TFSImporter.Commands
             int? first = null;
             // The last flag sorts ascending, so changes are applied oldest first and later edits
             // overwrite earlier entries in Changed.
-            foreach (Changeset changesetA in VersionControlServer.QueryHistory(Path, VersionSpec.Latest, 0, RecursionType.Full, null, new ChangesetVersionSpec(latestAnalyzed), VersionSpec.Latest, int.MaxValue, true, true, true, true))
+            foreach (Changeset changeset in VersionControlServer.QueryHistory(Path, VersionSpec.Latest, 0, RecursionType.Full, null, new ChangesetVersionSpec(latestAnalyzed), VersionSpec.Latest, int.MaxValue, true, true, true, true))
             {
-                changeset = (Changeset)changesetA;
                 ExitIfCancelled(true);
 
                 // Changes are tracked even for skipped changesets, so their files are downloaded
@@ -164,9 +161,9 @@ namespace PrineNix.TFSImporter.Commands
         {
             // All non-deleted items are requested with download info, so DownloadItem can fetch
             // each one later.
-            var changeset = VersionControlServer.GetItems(Path, new ChangesetVersionSpec(version), RecursionType.Full, DeletedState.NonDeleted, ItemType.Any, true);
+            var itemSet = VersionControlServer.GetItems(Path, new ChangesetVersionSpec(version), RecursionType.Full, DeletedState.NonDeleted, ItemType.Any, true);
 
-            foreach (Item item in changeset.Items)
+            foreach (Item item in itemSet.Items)
             {
                 TrackItem(item);
             }
@@ -174,15 +171,15 @@ namespace PrineNix.TFSImporter.Commands
 
         protected void TrackChangesInChangeset(Changeset changeset)
         {
-            foreach (Change item in changeset.Changes)
+            foreach (Change change in changeset.Changes)
             {
                 // Deletes are applied to the local mirror at once, not deferred to analysis.
-                if (item.ChangeType == ChangeType.Delete)
+                if (change.ChangeType == ChangeType.Delete)
                 {
-                    DeleteItem(item.Item);
+                    DeleteItem(change.Item);
                 } 
                 else {
-                    TrackItem(item.Item);
+                    TrackItem(change.Item);
                 }
             }
         }
@@ -352,8 +349,8 @@ namespace PrineNix.TFSImporter.Commands
             HashSet<string> solutions = new HashSet<string>();
 
             foreach (string path in Changed.Keys) {
-                IEnumerable<string> foundProjects = DetermineSolution(path);
-                solutions.UnionWith(foundProjects);
+                IEnumerable<string> foundSolutions = DetermineSolution(path);
+                solutions.UnionWith(foundSolutions);
             }
 
             return solutions.ToArray();
